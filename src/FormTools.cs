@@ -68,6 +68,12 @@ namespace DiabloTools {
 		private void FormTools_FormClosing(object sender, FormClosingEventArgs e) {
 			formTurn.save();
 		}
+		protected override void Dispose(bool disposing) {
+			if (disposing) {
+				formTurn.Dispose();
+			}
+			base.Dispose(disposing);
+		}
 		private CheckBox checkBoxTurn;
 		private void InitializeComponent() {
 			this.checkBoxTurn = new System.Windows.Forms.CheckBox();
