@@ -39,7 +39,6 @@ int SetWindowLong(void *hWnd, int nIndex, intptr_t dwNewLong) {
 		i = count++;
 		values[i].hWnd = hWnd;
 		values[i].nIndex = nIndex;
-		values[i].value = 0;
 	}
 	int previous = (int)values[i].value;
 	values[i].value = (uint32_t)dwNewLong;
