@@ -183,6 +183,7 @@ namespace DiabloTools {
 						g.DrawString(s, font, brush, x, y);
 					}
 				}
+				brush.Dispose();
 			}
 			g.DrawString(s, font, Brushes.White, 0, 0);
 		}
