@@ -122,27 +122,23 @@ namespace DiabloTools {
 				// Both versions follow the same pointer chain; only the base address and the two
 				// indices differ.
 				if(parentForm.version == DiabloVersion.V012) {
-					int num = parentForm.readValue((IntPtr)0x424170);
-					num = parentForm.readValue((IntPtr)(num + 44));
+					int pointer = parentForm.readValue((IntPtr)0x424170);
+					pointer = parentForm.readValue((IntPtr)(pointer + 44));
 					// 総ターン数
-					int num2 = 327;
-					IntPtr address = (IntPtr)parentForm.readValue((IntPtr)(num + num2 * 48 + 28));
-					totalTurn = parentForm.readValue(address);
+					IntPtr totalTurnAddress = (IntPtr)parentForm.readValue((IntPtr)(pointer + 327 * 48 + 28));
+					totalTurn = parentForm.readValue(totalTurnAddress);
 					// フロア内ターン数
-					num2 = 103;
-					IntPtr address2 = (IntPtr)parentForm.readValue((IntPtr)(num + num2 * 48 + 28));
-					floorTurn = parentForm.readValue(address2);
+					IntPtr floorTurnAddress = (IntPtr)parentForm.readValue((IntPtr)(pointer + 103 * 48 + 28));
+					floorTurn = parentForm.readValue(floorTurnAddress);
 				} else if(parentForm.version == DiabloVersion.V013) {
-					int num = parentForm.readValue((IntPtr)0x42416C);
-					num = parentForm.readValue((IntPtr)(num + 44));
+					int pointer = parentForm.readValue((IntPtr)0x42416C);
+					pointer = parentForm.readValue((IntPtr)(pointer + 44));
 					// 総ターン数
-					int num2 = 338;
-					IntPtr address = (IntPtr)parentForm.readValue((IntPtr)(num + num2 * 48 + 28));
-					totalTurn = parentForm.readValue(address);
+					IntPtr totalTurnAddress = (IntPtr)parentForm.readValue((IntPtr)(pointer + 338 * 48 + 28));
+					totalTurn = parentForm.readValue(totalTurnAddress);
 					// フロア内ターン数
-					num2 = 112;
-					IntPtr address2 = (IntPtr)parentForm.readValue((IntPtr)(num + num2 * 48 + 28));
-					floorTurn = parentForm.readValue(address2);
+					IntPtr floorTurnAddress = (IntPtr)parentForm.readValue((IntPtr)(pointer + 112 * 48 + 28));
+					floorTurn = parentForm.readValue(floorTurnAddress);
 				} else {
 					// With no known version nothing is read; parentForm.openProcess is called and
 					// the tick ends.
