@@ -101,10 +101,10 @@ namespace DiabloTools {
 		private void setTransparent(bool transparent) {
 			this.transparent = transparent;
 			if(transparent) {
-				SetWindowLong(this.Handle, GWL_EXSTYLE, (IntPtr)((GetWindowLong(this.Handle, GWL_EXSTYLE)) | WS_EX_LAYERED));
+				SetWindowLong(this.Handle, GWL_EXSTYLE, (IntPtr)(GetWindowLong(this.Handle, GWL_EXSTYLE) | WS_EX_LAYERED));
 				SetLayeredWindowAttributes(this.Handle, 0, 255, LWA_COLORKEY);
 			} else {
-				SetWindowLong(this.Handle, GWL_EXSTYLE, (IntPtr)((GetWindowLong(this.Handle, GWL_EXSTYLE)) | WS_EX_LAYERED));
+				SetWindowLong(this.Handle, GWL_EXSTYLE, (IntPtr)(GetWindowLong(this.Handle, GWL_EXSTYLE) | WS_EX_LAYERED));
 				SetLayeredWindowAttributes(this.Handle, 0, 255, LWA_ALPHA);
 			}
 			this.pictureBoxTurn.Invalidate();
@@ -164,7 +164,7 @@ namespace DiabloTools {
 			} else {
 				s = String.Format("{0, 5}", totalTurn);
 			}
-			System.Drawing.Graphics g = e.Graphics;
+			Graphics g = e.Graphics;
 			g.FillRectangle(Brushes.Black, new Rectangle(0, 0, pictureBoxTurn.Width, pictureBoxTurn.Height));
 			// When transparent, the black background is keyed out. The near-black (1,1,1) outline,
 			// drawn at the eight neighbouring offsets, escapes the key and keeps the white text
