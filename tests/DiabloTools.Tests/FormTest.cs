@@ -1,3 +1,4 @@
+using System;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
@@ -28,13 +29,13 @@ namespace DiabloTools.Tests {
 			return (FormTurn)get(tools, "formTurn");
 		}
 		protected static void tick(FormTurn turn) {
-			call(turn, "timerUpdate_Tick", null, System.EventArgs.Empty);
+			call(turn, "timerUpdate_Tick", null, EventArgs.Empty);
 		}
 		/// <summary>
 		/// Starts the stand-in game from stubs/bin and waits until it has taken every command.
 		/// </summary>
 		protected static Process startGame(string name, params string[] commands) {
-			string directory = System.AppDomain.CurrentDomain.BaseDirectory;
+			string directory = AppDomain.CurrentDomain.BaseDirectory;
 			while (!File.Exists(Path.Combine(directory, "stubs", "bin", name))) {
 				directory = Path.GetDirectoryName(directory);
 			}
